@@ -8,7 +8,7 @@ namespace BlipNet
 {
 	public class BlipService
 	{
-		const string ApiUri = "https://api.blip.pl";
+		const string DefaultApiUri = "https://api.blip.pl";
 		const string DefaultApplicationName = "BlipNet";
 		
 		string login;
@@ -27,6 +27,13 @@ namespace BlipNet
 		public string ApplicationName {
 			get { return applicationName; }
 			set { applicationName = value; }
+		}
+		
+		string apiUri = DefaultApiUri;
+		
+		public string ApiUri {
+			get { return apiUri; }
+			set { apiUri = value; }
 		}
 		
 		#region Json deserializers
@@ -191,7 +198,7 @@ namespace BlipNet
 
 		HttpWebRequest CreateRequest (string query, string method)
 		{
-			HttpWebRequest result = (HttpWebRequest)WebRequest.Create (ApiUri + query);
+			HttpWebRequest result = (HttpWebRequest)WebRequest.Create (apiUri + query);
 			result.Method = method;
 			result.Accept = "application/json";
 			result.UserAgent = applicationName;

@@ -1,0 +1,58 @@
+using System.Linq;
+using System.Net;
+using Xunit;
+
+namespace BlipNet.Tests
+{
+    /// <summary>The server rules that the jobs rest on, as BlipService meets them.</summary>
+    [Collection("stub")]
+    public class RuleTests
+    {
+        readonly StubFixture stub;
+
+        public RuleTests(StubFixture stub)
+        {
+            this.stub = stub;
+        }
+
+        [Fact]
+        public void ListsPageNewestFirst()
+        {
+            var ann = stub.Service("paging");
+            for (int i = 1; i <= 22; i++)
+                ann.AddStatus("s" + i);
+            Assert.Equal(20, stub.Service().GetBliposphere().Length);
+            var newest = ann.GetUpdates(3, 0);
+            Assert.Equal(new[] { "s22", "s21", "s20" }, newest.Select(m => m.Body));
+            Assert.Equal(new[] { "s20", "s19" }, ann.GetUpdates(2, 2).Select(m => m.Body));
+            Assert.Equal(new[] { "s22" }, ann.GetStatusesSince(newest[1].Id).Select(m => m.Body));
+            Assert.Empty(ann.GetUpdatesSince(newest[0].Id));
+        }
+
+        [Fact]
+        public void WritesNeedTheLoginsPassword()
+        {
+            var anonymous = Assert.Throws<WebException>(() => stub.Service().AddStatus("nobody"));
+            Assert.Equal(HttpStatusCode.Unauthorized, ((HttpWebResponse)anonymous.Response).StatusCode);
+            var ownList = Assert.Throws<WebException>(() => stub.Service().GetStatuses(5));
+            Assert.Equal(HttpStatusCode.Unauthorized, ((HttpWebResponse)ownList.Response).StatusCode);
+            stub.Service("owner").AddStatus("mine");
+            var impostor = Assert.Throws<WebException>(() => new BlipService("owner", "guess") { ApiUri = stub.Service().ApiUri }.AddStatus("not mine"));
+            Assert.Equal(HttpStatusCode.Unauthorized, ((HttpWebResponse)impostor.Response).StatusCode);
+            Assert.Equal(new[] { "mine" }, stub.Service().GetUserStatuses("owner", 5).Select(m => m.Body));
+        }
+
+        [Fact]
+        public void UnknownLoginsAndIdsAreNotFound()
+        {
+            var user = Assert.Throws<WebException>(() => stub.Service().GetUser("nosuchlogin"));
+            Assert.Equal(HttpStatusCode.NotFound, ((HttpWebResponse)user.Response).StatusCode);
+            var statuses = Assert.Throws<WebException>(() => stub.Service().GetUserStatuses("nosuchlogin", 5));
+            Assert.Equal(HttpStatusCode.NotFound, ((HttpWebResponse)statuses.Response).StatusCode);
+            var ann = stub.Service("plainposter");
+            ann.AddStatus("carries nothing");
+            var movie = Assert.Throws<WebException>(() => ann.GetUpdateMovie(ann.GetStatuses(1)[0].Id));
+            Assert.Equal(HttpStatusCode.NotFound, ((HttpWebResponse)movie.Response).StatusCode);
+        }
+    }
+}
