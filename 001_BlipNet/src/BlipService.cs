@@ -356,7 +356,7 @@ namespace BlipNet
 		
 		public Recording GetUpdateRecording (int updateId)
 		{
-			return RequestGet<Recording> (string.Format (CultureInfo.InvariantCulture, "/updates/{0}/Recording", updateId));
+			return RequestGet<Recording> (string.Format (CultureInfo.InvariantCulture, "/updates/{0}/recording", updateId));
 		}
 		
 		public Picture[] GetUpdatePictures (int updateId)
@@ -633,7 +633,7 @@ namespace BlipNet
 		{
 			RequestPost ("/directed_messages",
 				"directed_message[body]", body,
-				"recipient", login);
+				"directed_message[recipient]", login);
 		}
 
 		public void AddDirectedMessage (string login, string body, Stream picture, UploadProgress progress)

@@ -3,6 +3,8 @@
 // library's jobs, its tests and the README's example can run on this machine.
 using System.Globalization;
 using System.Text;
+using System.Text.RegularExpressions;
+using Microsoft.AspNetCore.Routing.Patterns;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 
@@ -35,6 +37,10 @@ record Media(int Id, string Url);
 
 record Picture(int Id, string Url, int Update, bool Private);
 
+record Shortlink(int Id, string CreatedAt, int HitCount, string OriginalLink, string Shortcode);
+
+record Subscription(string Tracking, string Tracked, string Transport);
+
 record Seed(string Type, string User, string? Recipient, string Body, string? Recording, string? Movie);
 
 class Update
@@ -60,6 +66,8 @@ class Stub
     readonly List<Update> updates = new();
     readonly List<Picture> pictures = new();
     readonly List<byte[]> files = new();
+    readonly List<Shortlink> shortlinks = new();
+    readonly List<Subscription> subscriptions = new();
     readonly Dictionary<string, Media> avatars = new(), backgrounds = new();
     readonly Dictionary<string, int> sequences = new();
 
@@ -73,6 +81,10 @@ class Stub
             try
             {
                 Identify(c);
+                // Paths are case-sensitive: each literal segment must match the route as written.
+                if (c.GetEndpoint() is RouteEndpoint route && route.RoutePattern.PathSegments.Zip(c.Request.Path.Value!.Split('/', StringSplitOptions.RemoveEmptyEntries))
+                    .Any(p => p.First.Parts is [RoutePatternLiteralPart literal] && literal.Content != p.Second))
+                    throw new Fail(404);
                 await next();
             }
             catch (Fail f)
@@ -87,6 +99,9 @@ class Stub
 
         Kind("statuses", "Status", "status", "{id:int}/since", "{id:int}/all_since");
         Kind("updates", null, "update", "{id:int}/since", "{id:int}/all_since");
+        Kind("directed_messages", "DirectedMessage", "directed_message", "{id:int}/since", "{id:int}/all_since");
+        Kind("private_messages", "PrivateMessage", "private_message", "since/{id:int}", null);
+        Kind("notices", "Notice", null, "since/{id:int}", "{id:int}/all");
         app.MapGet("/tags/{tag}", (HttpContext c, string tag) => Messages(c, Tagged(tag)));
         app.MapGet("/tags/{tag}/since/{id:int}", (HttpContext c, string tag, int id) => Messages(c, Tagged(tag), id));
         app.MapGet("/bliposphere", (HttpContext c) => Messages(c, u => u.Type == "Status"));
@@ -116,6 +131,43 @@ class Stub
         app.MapGet("/updates/{id:int}/movie", (HttpContext c, int id) => Results.Json(Find(c, id, _ => true).Movie ?? throw new Fail(404), Options));
         app.MapGet("/pictures/all", (HttpContext c) => Pictures(c, pictures.Where(p => !p.Private)));
         app.MapGet("/pictures/{id:int}/all_since", (HttpContext c, int id) => Pictures(c, pictures.Where(p => !p.Private), id));
+        app.MapGet("/shortlinks/all", (HttpContext c) => Page(c, shortlinks, s => s.Id, s => s, 0));
+        app.MapGet("/shortlinks/{id:int}/all_since", (HttpContext c, int id) => Page(c, shortlinks, s => s.Id, s => s, id));
+
+        app.MapGet("/dashboard", (HttpContext c) => Messages(c, Dashboard(Caller(c), true)));
+        app.MapGet("/dashboard/since/{id:int}", (HttpContext c, int id) => Messages(c, Dashboard(Caller(c), true), id));
+        app.MapGet("/users/{login}/dashboard", (HttpContext c, string login) => Messages(c, Dashboard(Known(login).Login, false)));
+        app.MapGet("/users/{login}/dashboard/since/{id:int}", (HttpContext c, string login, int id) => Messages(c, Dashboard(Known(login).Login, false), id));
+
+        var lists = new (string Suffix, Func<Subscription, string, bool> Holds)[]
+        {
+            ("", (s, who) => s.Tracking == who || s.Tracked == who), ("/from", (s, who) => s.Tracking == who), ("/to", (s, who) => s.Tracked == who),
+        };
+        foreach (var (path, login) in new[] { ("/subscriptions", (Func<HttpContext, string>)Caller), ("/users/{login}/subscriptions", c => Known((string)c.Request.RouteValues["login"]!).Login) })
+            foreach (var (suffix, holds) in lists)
+                app.MapGet(path + suffix, (HttpContext c) =>
+                {
+                    var who = login(c);
+                    return Subscriptions(s => holds(s, who));
+                });
+        app.MapPut("/subscriptions/{login}", (HttpContext c, string login) =>
+        {
+            var me = Caller(c);
+            var tracked = Known(login).Login;
+            subscriptions.RemoveAll(s => s.Tracking == me && s.Tracked == tracked);
+            foreach (var transport in new[] { "www", "im" })
+                if (c.Request.Query[$"subscription[{transport}]"] == "1")
+                    subscriptions.Add(new Subscription(me, tracked, transport));
+            return Results.NoContent();
+        });
+        app.MapDelete("/subscriptions/{login}", (HttpContext c, string login) =>
+        {
+            var me = Caller(c);
+            var tracked = Known(login).Login;
+            subscriptions.RemoveAll(s => s.Tracking == me && s.Tracked == tracked);
+            return Results.NoContent();
+        });
+
         app.MapGet("/uploads/{n:int}", (int n) => n < files.Count ? Results.Bytes(files[n], "image/jpeg") : throw new Fail(404));
 
         if (app.Configuration["seed"] is string seed)
@@ -163,6 +215,8 @@ class Stub
             if (body == "" || addressed && !users.ContainsKey(recipient))
                 throw new Fail(422);
             var update = Add(type ?? "Status", me, addressed ? recipient : null, body, "api");
+            foreach (Match link in Regex.Matches(body, @"https?://\S+"))
+                shortlinks.Add(new Shortlink(Next("shortlink"), Date(DateTime.Now), 0, link.Value, Guid.NewGuid().ToString("N")[..8]));
             if (form.Files[$"{field}[picture]"] is { } file)
                 pictures.Add(new Picture(Next("picture"), await Store(c, file), update.Id, type == "PrivateMessage"));
             return Results.Json(Json(update), Options, statusCode: 201);
@@ -214,6 +268,11 @@ class Stub
 
     static bool Touches(Update u, string login) => u.User == login || u.Recipient == login;
 
+    /// <summary>The login's and its tracked users' updates, and those addressed to it; private ones only its own.</summary>
+    Func<Update, bool> Dashboard(string login, bool withPrivate) => u =>
+        (Touches(u, login) || subscriptions.Any(s => s.Tracking == login && s.Tracked == u.User))
+        && (u.Type != "PrivateMessage" || withPrivate && Touches(u, login));
+
     static Func<Update, bool> Tagged(string tag) => u => u.Type != "PrivateMessage" && u.Body.Contains("#" + tag, StringComparison.OrdinalIgnoreCase);
 
     /// <summary>One update of the given kind by id, where the caller may see it.</summary>
@@ -254,12 +313,21 @@ class Stub
     static IResult Pictures(HttpContext c, IEnumerable<Picture> items, int since = 0) =>
         Page(c, items, p => p.Id, p => new { p.Id, p.Url, update_path = $"/updates/{p.Update}" }, since);
 
+    IResult Subscriptions(Func<Subscription, bool> filter) => Results.Json(subscriptions.Where(filter).Reverse().Select(s => new
+    {
+        tracked_user_path = "/users/" + s.Tracked,
+        tracking_user_path = "/users/" + s.Tracking,
+        transport = Transport(s.Transport),
+    }).ToList(), Options);
+
+    static string Date(DateTime date) => date.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+
     static object Transport(string name) => new { id = Array.IndexOf(Transports, name) + 1, name };
 
     object Json(Update u) => new
     {
         id = u.Id,
-        created_at = u.CreatedAt.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture),
+        created_at = Date(u.CreatedAt),
         transport = Transport(u.Transport),
         body = u.Body,
         type = u.Type,

@@ -54,5 +54,33 @@ namespace BlipNet.Tests
             var movie = Assert.Throws<WebException>(() => ann.GetUpdateMovie(ann.GetStatuses(1)[0].Id));
             Assert.Equal(HttpStatusCode.NotFound, ((HttpWebResponse)movie.Response).StatusCode);
         }
+
+        [Fact]
+        public void DashboardHoldsTrackedAndAddressedUpdates()
+        {
+            var amy = stub.Service("amydash");
+            var dan = stub.Service("dandash");
+            Assert.Empty(amy.GetDashboard());
+            stub.Service("bobdash").AddStatus("bob untracked");
+            stub.Service("cydash").AddDirectedMessage("amydash", "to amy");
+            dan.AddPrivateMessage("amydash", "secret to amy");
+            dan.AddPrivateMessage("bobdash", "secret to bob");
+            amy.AddSubscription("dandash", false, true);
+            dan.AddStatus("dan tracked");
+            Assert.Equal(new[] { "dan tracked", "secret to amy", "to amy" }, amy.GetDashboard().Select(m => m.Body));
+            Assert.Equal(new[] { "dan tracked", "to amy" }, stub.Service().GetUserDashboard("amydash").Select(m => m.Body));
+        }
+
+        [Fact]
+        public void DeletingAnotherUsersMessageIsForbidden()
+        {
+            var amy = stub.Service("amydelete");
+            var bob = stub.Service("bobdelete");
+            Assert.Empty(bob.GetDirectedMessages(1));
+            amy.AddDirectedMessage("bobdelete", "keep this");
+            var refused = Assert.Throws<WebException>(() => bob.DeleteDirectedMessage(amy.GetDirectedMessages(1)[0].Id));
+            Assert.Equal(HttpStatusCode.Forbidden, ((HttpWebResponse)refused.Response).StatusCode);
+            Assert.Equal(new[] { "keep this" }, amy.GetDirectedMessages(1).Select(m => m.Body));
+        }
     }
 }
