@@ -150,7 +150,8 @@ class Stub
                     var who = login(c);
                     return Subscriptions(s => holds(s, who));
                 });
-        app.MapPut("/subscriptions/{login}", (HttpContext c, string login) =>
+        // PUT replaces the caller's subscriptions to {login} with the chosen transports; DELETE chooses none.
+        app.MapMethods("/subscriptions/{login}", new[] { "PUT", "DELETE" }, (HttpContext c, string login) =>
         {
             var me = Caller(c);
             var tracked = Known(login).Login;
@@ -158,13 +159,6 @@ class Stub
             foreach (var transport in new[] { "www", "im" })
                 if (c.Request.Query[$"subscription[{transport}]"] == "1")
                     subscriptions.Add(new Subscription(me, tracked, transport));
-            return Results.NoContent();
-        });
-        app.MapDelete("/subscriptions/{login}", (HttpContext c, string login) =>
-        {
-            var me = Caller(c);
-            var tracked = Known(login).Login;
-            subscriptions.RemoveAll(s => s.Tracking == me && s.Tracked == tracked);
             return Results.NoContent();
         });
 
