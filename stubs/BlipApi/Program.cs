@@ -3,10 +3,10 @@
 // library's jobs, its tests and the README's example can run on this machine.
 using System.Globalization;
 using System.Text;
-using System.Text.RegularExpressions;
-using Microsoft.AspNetCore.Routing.Patterns;
 using System.Text.Json;
 using System.Text.Json.Serialization;
+using System.Text.RegularExpressions;
+using Microsoft.AspNetCore.Routing.Patterns;
 
 namespace BlipApi;
 
@@ -187,7 +187,7 @@ class Stub
         app.MapGet($"/{kind}/{{id:int}}", (HttpContext c, int id) => Results.Json(Json(Find(c, id, Of)), Options));
         if (allSince != null)
         {
-            Func<Update, bool> everyone = u => Of(u) && u.Type != "PrivateMessage";
+            Func<Update, bool> everyone = u => Of(u) && Sees(u, null);
             Func<Update, bool> OfUser(string login)
             {
                 var who = Known(login).Login;
@@ -262,19 +262,18 @@ class Stub
 
     static bool Touches(Update u, string login) => u.User == login || u.Recipient == login;
 
+    /// <summary>A private message is seen only by its sender and recipient; a null login sees public updates only.</summary>
+    static bool Sees(Update u, string? login) => u.Type != "PrivateMessage" || login != null && Touches(u, login);
+
     /// <summary>The login's and its tracked users' updates, and those addressed to it; private ones only its own.</summary>
     Func<Update, bool> Dashboard(string login, bool withPrivate) => u =>
-        (Touches(u, login) || subscriptions.Any(s => s.Tracking == login && s.Tracked == u.User))
-        && (u.Type != "PrivateMessage" || withPrivate && Touches(u, login));
+        (Touches(u, login) || subscriptions.Any(s => s.Tracking == login && s.Tracked == u.User)) && Sees(u, withPrivate ? login : null);
 
-    static Func<Update, bool> Tagged(string tag) => u => u.Type != "PrivateMessage" && u.Body.Contains("#" + tag, StringComparison.OrdinalIgnoreCase);
+    static Func<Update, bool> Tagged(string tag) => u => Sees(u, null) && u.Body.Contains("#" + tag, StringComparison.OrdinalIgnoreCase);
 
     /// <summary>One update of the given kind by id, where the caller may see it.</summary>
-    Update Find(HttpContext c, int id, Func<Update, bool> of)
-    {
-        var me = c.Items["login"] as string;
-        return updates.FirstOrDefault(u => u.Id == id && of(u) && (u.Type != "PrivateMessage" || Touches(u, me ?? ""))) ?? throw new Fail(404);
-    }
+    Update Find(HttpContext c, int id, Func<Update, bool> of) =>
+        updates.FirstOrDefault(u => u.Id == id && of(u) && Sees(u, c.Items["login"] as string)) ?? throw new Fail(404);
 
     Update Add(string type, string user, string? recipient, string body, string transport)
     {
