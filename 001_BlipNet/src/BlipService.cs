@@ -114,9 +114,9 @@ namespace BlipNet
 			StringBuilder parameters = new StringBuilder ();
 			for (int i = 0; i < data.Length; i+=2) {
 				parameters.Append (separator);
-				parameters.Append (data[i]);
+				parameters.Append (Uri.EscapeDataString (data[i]));
 				parameters.Append ("=");
-				parameters.Append (data[i+1]);
+				parameters.Append (Uri.EscapeDataString (data[i+1]));
 				separator = "&";
 			}
 			byte[] payload = Encoding.UTF8.GetBytes (parameters.ToString ());
@@ -125,7 +125,7 @@ namespace BlipNet
 			request.ContentType = "application/x-www-form-urlencoded";
 			request.ContentLength = payload.Length;
 			
-			Stream stream = request.GetRequestStream ();
+			using Stream stream = request.GetRequestStream ();
 			stream.Write (payload, 0, payload.Length);
 			stream.Close ();
 
@@ -137,7 +137,8 @@ namespace BlipNet
 		{
 			long length = 0;
 
-			MemoryStream memStream = new MemoryStream ();
+			using Stream input = stream;
+			using MemoryStream memStream = new MemoryStream ();
 			string boundary = "---------------------" + DateTime.Now.Ticks.ToString ("x", CultureInfo.InvariantCulture).Substring (0, 12);
 			byte[] boundarybytes = Encoding.ASCII.GetBytes("--" + boundary + "\r\n");
 			
@@ -176,7 +177,7 @@ namespace BlipNet
 			request.KeepAlive = true;
 			request.ContentLength = length;
 
-			Stream requestStream = request.GetRequestStream();
+			using Stream requestStream = request.GetRequestStream();
 			int progressBytes = 0;
 
 			memStream.Seek (0, SeekOrigin.Begin);

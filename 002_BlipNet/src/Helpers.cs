@@ -16,7 +16,8 @@ namespace BlipNet
          var wr = (HttpWebRequest)WebRequest.Create(uri);
          var hr = (HttpWebResponse)wr.GetResponse();
          // The Bitmap is built from the open response stream before the response is closed.
-         i = new Bitmap(hr.GetResponseStream());
+         using (hr)
+            i = new Bitmap(hr.GetResponseStream());
          hr.Close();
          hr = null;
          wr = null;

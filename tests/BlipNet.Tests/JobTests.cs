@@ -49,10 +49,10 @@ namespace BlipNet.Tests
             var picture = new byte[10000];
             new Random(2).NextBytes(picture);
             var progress = new List<int[]>();
-            ann.AddStatus("plain");
+            ann.AddStatus("plain & 1+1=2, 100%");
             ann.AddStatus("with a picture", new MemoryStream(picture), (length, position) => progress.Add(new[] { length, position }));
             var statuses = ann.GetStatuses(5);
-            Assert.Equal(new[] { "with a picture", "plain" }, statuses.Select(m => m.Body));
+            Assert.Equal(new[] { "with a picture", "plain & 1+1=2, 100%" }, statuses.Select(m => m.Body));
             Assert.True(progress.Count > 1);
             Assert.Equal(progress[0][0], progress[progress.Count - 1][1]);
             var url = ann.GetUpdatePictures(statuses[0].Id).Single().Url;
