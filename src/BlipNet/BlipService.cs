@@ -40,25 +40,21 @@ namespace BlipNet
 		
 		static T Deserialize<T> (string s) where T : class
 		{
-			T r = default (T);
 			using (StringReader reader = new StringReader (s)) {
 				JsonSerializer js = new JsonSerializer ();
 				js.MissingMemberHandling = MissingMemberHandling.Ignore;
-				r = (T)js.Deserialize (reader, typeof (T));
+				return (T)js.Deserialize (reader, typeof (T));
 			}
-			return r;
 		}
 		
 		static T[] DeserializeMany<T> (string s) where T : class
 		{
-			T[] r = null;
 			using (StringReader reader = new StringReader (s)) {
 				JsonSerializer js = new JsonSerializer ();
 				js.MissingMemberHandling = MissingMemberHandling.Ignore;
 
-				r = (T[])js.Deserialize (reader, typeof (T[]));
+				return (T[])js.Deserialize (reader, typeof (T[]));
 			}
-			return r;
 		}
 
 		#endregion
@@ -79,33 +75,27 @@ namespace BlipNet
 		{
 			HttpWebRequest request = CreateRequest (query, "GET");
 			HttpWebResponse response = (HttpWebResponse)request.GetResponse ();
-			string s = ReadResponse (response);
-			T result = Deserialize<T> (s);
-			return result;
+			return Deserialize<T> (ReadResponse (response));
 		}
 		
 		T[] RequestGetMany<T> (string query) where T : class
 		{
 			HttpWebRequest request = CreateRequest (query, "GET");
 			HttpWebResponse response = (HttpWebResponse)request.GetResponse ();
-			string s = ReadResponse (response);
-			T[] result = DeserializeMany<T> (s);
-			return result;
+			return DeserializeMany<T> (ReadResponse (response));
 		}
 		
 		void RequestDelete (string query)
 		{
 			HttpWebRequest request = CreateRequest (query, "DELETE");
-			HttpWebResponse response = (HttpWebResponse)request.GetResponse ();
-			response.Close ();
+			request.GetResponse ().Close ();
 		}
 		
 		void RequestPut (string query)
 		{
 			HttpWebRequest request = CreateRequest (query, "PUT");
 			request.ContentLength = 0;
-			HttpWebResponse response = (HttpWebResponse)request.GetResponse ();
-			response.Close ();
+			request.GetResponse ().Close ();
 		}
 		
 		void RequestPost (string query, params string[] data)
@@ -129,8 +119,7 @@ namespace BlipNet
 			stream.Write (payload, 0, payload.Length);
 			stream.Close ();
 
-			HttpWebResponse response = (HttpWebResponse)request.GetResponse ();
-			response.Close ();
+			request.GetResponse ().Close ();
 		}
 		
 		void RequestUpload (string query, string name, string fileName, Stream stream, UploadProgress progress, params string[] data)
@@ -282,7 +271,7 @@ namespace BlipNet
 		
 		public Message[] GetBliposphere ()
 		{
-			return RequestGetMany<Message>(string.Format (CultureInfo.InvariantCulture, "/bliposphere"));
+			return RequestGetMany<Message>("/bliposphere");
 		}
 		
 		#endregion
