@@ -11,18 +11,10 @@ namespace BlipNet
       /// </summary>
       internal static Image ImageFromUri(Uri uri)
       {
-         Image i = null;
-
-         var wr = (HttpWebRequest)WebRequest.Create(uri);
-         var hr = (HttpWebResponse)wr.GetResponse();
+         var request = (HttpWebRequest)WebRequest.Create(uri);
          // The Bitmap is built from the open response stream before the response is closed.
-         using (hr)
-            i = new Bitmap(hr.GetResponseStream());
-         hr.Close();
-         hr = null;
-         wr = null;
-
-         return i;
+         using (var response = (HttpWebResponse)request.GetResponse())
+            return new Bitmap(response.GetResponseStream());
       }
    }
 }
