@@ -1,6 +1,6 @@
 // A stand-in for the microblogging service's API server, not the service itself: a small in-memory
-// replacement that answers the routes BlipNet's BlipService requests (see ../shared/stub-api.md), so the
-// library's jobs, its tests and the README's example can run on this machine.
+// replacement that answers the routes BlipNet's BlipService requests, so the library, its tests and the
+// README's example can run on this machine.
 using System.Globalization;
 using System.Text;
 using System.Text.Json;

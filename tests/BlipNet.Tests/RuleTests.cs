@@ -4,7 +4,7 @@ using Xunit;
 
 namespace BlipNet.Tests
 {
-    /// <summary>The server rules that the jobs rest on, as BlipService meets them.</summary>
+    /// <summary>The server rules that BlipService's calls rest on, as it meets them.</summary>
     [Collection("stub")]
     public class RuleTests
     {

@@ -7,19 +7,19 @@ using Xunit;
 
 namespace BlipNet.Tests
 {
-    /// <summary>Jobs 11-16 of ../shared/jobs.md, through BlipService against the stub.</summary>
+    /// <summary>Subscriptions, private and directed messages, notices, shortlinks and dashboards, through BlipService against the stub.</summary>
     [Collection("stub")]
-    public class MessageJobTests
+    public class MessagingTests
     {
         readonly StubFixture stub;
 
-        public MessageJobTests(StubFixture stub)
+        public MessagingTests(StubFixture stub)
         {
             this.stub = stub;
         }
 
         [Fact]
-        public void Job11FollowsAndUnfollows()
+        public void FollowsAndUnfollows()
         {
             var amy = stub.Service("amy11");
             var bob = stub.Service("bob11");
@@ -42,7 +42,7 @@ namespace BlipNet.Tests
         }
 
         [Fact]
-        public void Job12SendsReadsAndDeletesPrivateMessages()
+        public void SendsReadsAndDeletesPrivateMessages()
         {
             var amy = stub.Service("amy12");
             var bob = stub.Service("bob12");
@@ -67,7 +67,7 @@ namespace BlipNet.Tests
         }
 
         [Fact]
-        public void Job13SendsReadsAndDeletesDirectedMessages()
+        public void SendsReadsAndDeletesDirectedMessages()
         {
             var amy = stub.Service("amy13");
             var bob = stub.Service("bob13");
@@ -90,7 +90,7 @@ namespace BlipNet.Tests
         }
 
         [Fact]
-        public void Job14ReadsNotices()
+        public void ReadsNotices()
         {
             var anyone = stub.Service();
             var all = anyone.GetAllNotices(5);
@@ -106,7 +106,7 @@ namespace BlipNet.Tests
         }
 
         [Fact]
-        public void Job15ReadsShortlinks()
+        public void ReadsShortlinks()
         {
             var amy = stub.Service("amy15");
             amy.AddStatus("see http://example.org/a and https://example.org/b");
@@ -120,7 +120,7 @@ namespace BlipNet.Tests
         }
 
         [Fact]
-        public void Job16ReadsDashboards()
+        public void ReadsDashboards()
         {
             var amy = stub.Service("amy16");
             var bob = stub.Service("bob16");

@@ -8,19 +8,19 @@ using Xunit;
 
 namespace BlipNet.Tests
 {
-    /// <summary>One test a job of ../shared/jobs.md, through BlipService against the stub.</summary>
+    /// <summary>Statuses, updates and what they carry, profiles, avatars and backgrounds, through BlipService against the stub.</summary>
     [Collection("stub")]
-    public class JobTests
+    public class BlipServiceTests
     {
         readonly StubFixture stub;
 
-        public JobTests(StubFixture stub)
+        public BlipServiceTests(StubFixture stub)
         {
             this.stub = stub;
         }
 
         [Fact]
-        public void Job01ReadsStatuses()
+        public void ReadsStatuses()
         {
             var ann = stub.Service("ann1");
             ann.AddStatus("first");
@@ -43,7 +43,7 @@ namespace BlipNet.Tests
         }
 
         [Fact]
-        public void Job02PostsAndDeletesStatuses()
+        public void PostsAndDeletesStatuses()
         {
             var ann = stub.Service("ann2");
             var picture = new byte[10000];
@@ -62,20 +62,20 @@ namespace BlipNet.Tests
         }
 
         [Fact]
-        public void Job03ReadsTagStatuses()
+        public void ReadsTagStatuses()
         {
             var ann = stub.Service("ann3");
-            ann.AddStatus("one #Job3tag");
+            ann.AddStatus("one #Weekend");
             ann.AddStatus("untagged");
-            ann.AddStatus("two #job3tag");
-            var tagged = ann.GetTagStatuses("job3tag", 5);
-            Assert.Equal(new[] { "two #job3tag", "one #Job3tag" }, tagged.Select(m => m.Body));
-            Assert.Equal(new[] { "one #Job3tag" }, ann.GetTagStatuses("job3tag", 5, 1).Select(m => m.Body));
-            Assert.Equal(new[] { "two #job3tag" }, ann.GetTagStatusesSince("job3tag", tagged[1].Id).Select(m => m.Body));
+            ann.AddStatus("two #weekend");
+            var tagged = ann.GetTagStatuses("weekend", 5);
+            Assert.Equal(new[] { "two #weekend", "one #Weekend" }, tagged.Select(m => m.Body));
+            Assert.Equal(new[] { "one #Weekend" }, ann.GetTagStatuses("weekend", 5, 1).Select(m => m.Body));
+            Assert.Equal(new[] { "two #weekend" }, ann.GetTagStatusesSince("weekend", tagged[1].Id).Select(m => m.Body));
         }
 
         [Fact]
-        public void Job04ReadsBliposphere()
+        public void ReadsBliposphere()
         {
             stub.Service("ann4").AddStatus("hello sphere");
             stub.Service("ben4").AddStatus("hello too");
@@ -84,7 +84,7 @@ namespace BlipNet.Tests
         }
 
         [Fact]
-        public void Job05ReadsProfiles()
+        public void ReadsProfiles()
         {
             var ann = stub.Service("ann5");
             ann.AddStatus("older");
@@ -100,7 +100,7 @@ namespace BlipNet.Tests
         }
 
         [Fact]
-        public void Job06ReadsUpdates()
+        public void ReadsUpdates()
         {
             var ann = stub.Service("ann6");
             ann.AddUpdate("u1");
@@ -121,7 +121,7 @@ namespace BlipNet.Tests
         }
 
         [Fact]
-        public void Job07PostsAndRemovesUpdates()
+        public void PostsAndRemovesUpdates()
         {
             var ann = stub.Service("ann7");
             var picture = new byte[6000];
@@ -139,7 +139,7 @@ namespace BlipNet.Tests
         }
 
         [Fact]
-        public void Job08ReadsWhatUpdatesCarry()
+        public void ReadsWhatUpdatesCarry()
         {
             var anyone = stub.Service();
             var carol = anyone.GetUserUpdates("carol", 20);
@@ -156,7 +156,7 @@ namespace BlipNet.Tests
         }
 
         [Fact]
-        public void Job09ReadsUploadsAndRemovesAvatars()
+        public void ReadsUploadsAndRemovesAvatars()
         {
             var ann = stub.Service("ann9");
             var avatar = new byte[5000];
@@ -172,7 +172,7 @@ namespace BlipNet.Tests
         }
 
         [Fact]
-        public void Job10ReadsUploadsAndRemovesBackgrounds()
+        public void ReadsUploadsAndRemovesBackgrounds()
         {
             var ann = stub.Service("ann10");
             var background = new byte[5000];
@@ -188,7 +188,7 @@ namespace BlipNet.Tests
         }
 
         [Fact]
-        public void Job17ReadsPictureStream()
+        public void ReadsPictureStream()
         {
             var ann = stub.Service("ann17");
             ann.AddStatus("first picture", new MemoryStream(new byte[] { 1 }), null);
